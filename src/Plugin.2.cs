@@ -49,6 +49,16 @@ namespace SapStationMod
 
             ItemManager.Instance.AddItem(customItem);
         }
+
+        // Дві страви з соком: рагу (казан 5 рівня) і каша (казан 6 рівня).
+        private void AddFoods()
+        {
+            if (!foodEnabled.Value) return;
+            AddFood("SapStationStew", "YggdrasilPorridge", "$item_sapstation_stew", "$item_sapstation_stew_desc",
+                stewRecipe.Value, 5, 70f, 25f, 45f, 5f, 1800f, StationIcons.Blank);
+            AddFood("SapStationPorridge", "YggdrasilPorridge", "$item_sapstation_porridge", "$item_sapstation_porridge_desc",
+                porridgeRecipe.Value, 6, 85f, 30f, 55f, 6f, 2100f, StationIcons.Blank);
+        }
         private void AddStation()
         {
             GameObject clone = PrefabManager.Instance.CreateClonedPrefab(PrefabName, "piece_chest_wood");

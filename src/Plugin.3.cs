@@ -100,6 +100,39 @@ namespace SapStationMod
             Logger.LogInfo("Модель станції взято з '" + source.name + "'");
         }
 
+        // Власна модель станції з примітивів; false — немає матеріалу дерева, тоді береться модель видобувача
+        private bool ApplyCustomModel(GameObject clone, GameObject model, Renderer[] renderers, Collider[] colliders)
+        {
+            Material wood = FindMaterial(renderers, "wood");
+            if (wood == null)
+            {
+                Logger.LogWarning("Матеріал дерева не знайдено, власну модель пропущено.");
+                return false;
+            }
+            // Без заліза StationModel.Build робить темний відтінок дерева.
+            Material iron = FindMaterial(renderers, "iron", "metal");
+            Material sap = model != null ? FindMaterial(model.GetComponentsInChildren<Renderer>(true), "sap") : null;
+
+            // Невідома назва лишає null, і Build ставить на її місце сферу.
+            string[] names = fruitPrefabs.Value.Split(',');
+            GameObject[] fruits = new GameObject[names.Length];
+            for (int i = 0; i < names.Length; i++)
+                fruits[i] = PrefabManager.Instance.GetPrefab(names[i].Trim());
+
+            Piece tp = clone.GetComponent<Piece>();
+            Piece sp = model != null ? model.GetComponent<Piece>() : null;
+            if (tp != null && sp != null && sp.m_icon != null)
+                tp.m_icon = sp.m_icon;
+            foreach (Renderer r in renderers)
+                if (r != null) UnityEngine.Object.DestroyImmediate(r);
+            foreach (Collider c in colliders)
+                if (c != null) UnityEngine.Object.DestroyImmediate(c);
+
+            StationModel.Build(clone, wood, iron, sap, fruits);
+            Logger.LogInfo("Створено власну модель станції");
+            return true;
+        }
+
         // "Sap:10,BoneSplinter:10" -> RequirementConfig[]
         private RequirementConfig[] ParseRecipe(string text)
         {

@@ -239,9 +239,9 @@ namespace SapStationMod
         private bool IsUpgradeMaterial(ItemDrop.ItemData item)
         {
             // Only materials for the next level count, matched on the drop prefab name, ignoring
-            // case.
-            int level = GetLevel(nview.GetZDO());
-            if (level >= 3) return false;
+            // case. At the top level the last upgrade's materials still count, so TryUpgrade can say
+            // the station is at the maximum.
+            int level = Math.Min(GetLevel(nview.GetZDO()), Plugin.MaxLevel - 1);
             foreach (KeyValuePair<string, int> c in ParseCost(Plugin.UpgradeCost(level + 1)))
                 if (string.Equals(c.Key, item.m_dropPrefab.name, StringComparison.OrdinalIgnoreCase))
                     return true;

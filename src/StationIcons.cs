@@ -16,6 +16,9 @@ namespace SapStationMod
         /// </summary>
         const int Size = 128;
 
+        // Порожня прозора іконка 128×128 (сирий deflate RGBA у base64): заглушка, доки немає малюнків.
+        public const string Blank = "7cEBAQAAAICQ/q/uCAoAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAABq";
+
         // Перетворює вбудований base64-рядок (RGBA) на спрайт-іконку.
         public static Sprite Create(string base64, string name)
         {
