@@ -151,7 +151,7 @@ public class StationTests
         Assert.Contains("Sap: 1 / 25", hover);
         Assert.Contains("Berries: 0 / 50", hover);
         Assert.Contains("[<color=yellow><b>Use</b></color>] Collect sap", hover);
-        Assert.Contains("Upgrade to level 2: 20 $item_eitr, 10 Carapace, 50 Sap", hover);
+        Assert.Contains("Upgrade to level 2: 20 Refined eitr, 10 Carapace, 50 Sap", hover);
     }
 
     [Fact]
