@@ -44,13 +44,6 @@ public class Humanoid : Character
 public class Player : Humanoid
 {
     public static Player m_localPlayer;
-    private static readonly List<Player> s_players = new List<Player>();
-
-    protected override void Awake()
-    {
-        base.Awake();
-        s_players.Add(this);
-    }
 
     /// <summary>Each frame the status effects run their time.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -79,8 +72,8 @@ public class Player : Humanoid
 
     public static void GetPlayersInRange(Vector3 point, float range, List<Player> players)
     {
-        s_players.RemoveAll(p => p == null);
-        foreach (Player p in s_players)
+        // Only the players in the current world (a fresh host start forgets the earlier ones).
+        foreach (Player p in UnityEngine.Object.FindObjectsByType<Player>(FindObjectsSortMode.None))
             if (Vector3.Distance(p.transform.position, point) < range) players.Add(p);
     }
 }
