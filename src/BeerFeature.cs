@@ -241,7 +241,7 @@ namespace SapStationMod
         /// This returns the first material whose name contains "wood", ignoring case. Failing that,
         /// it returns the first material with a _Color property, or null if neither exists.
         /// </summary>
-        private static Material FindWood(GameObject chest)
+        internal static Material FindWood(GameObject chest)
         {
             Material fallback = null;
             foreach (var r in chest.GetComponentsInChildren<Renderer>(true))

@@ -179,7 +179,7 @@ namespace SapStationMod
                     .Invoke(__instance, new object[] { item });
                 int give = -1;
                 if (conv != null)
-                    give = (int)AccessTools.Field(conv.GetType(), "m_producedItems").GetValue(conv);
+                    give = (int)AccessTools.Property(conv.GetType(), "m_producedItems").GetValue(conv, null);
                 Jotunn.Logger.LogInfo(string.Format(
                     "SeedBed збір: предмет={0}, запис знайдено={1}, видати={2}",
                     item, conv != null, give));

@@ -41,12 +41,7 @@ namespace SapStationMod
             {
                 // Вода й камінь колодязя — кольорові копії деревного матеріалу скрині.
                 var chest = PrefabManager.Instance.GetPrefab("piece_chest_wood");
-                Material wood = null;
-                if (chest != null)
-                    foreach (var r in chest.GetComponentsInChildren<Renderer>(true))
-                        foreach (var m in r.sharedMaterials)
-                            if (wood == null && m != null && m.name.IndexOf("wood", StringComparison.OrdinalIgnoreCase) >= 0)
-                                wood = m;
+                var wood = chest != null ? BeerFeature.FindWood(chest) : null;
                 if (wood == null)
                 {
                     Jotunn.Logger.LogWarning("Колодязь: не знайдено матеріал дерева скрині, колодязь пропущено.");

@@ -44,18 +44,17 @@ public class HopsTests
         Player player = ModHost.Start("Hops/Yield = 3");
         GameObject sapling = ZNetScene.instance.GetPrefab("sapling_sapstation_hops");
         Assert.Contains(sapling, ZNetScene.instance.GetPrefab("_CultivatorPieceTable").GetComponent<PieceTable>().m_pieces);
-        Piece.Requirement req = sapling.GetComponent<Piece>().m_resources.Single();
-        Assert.Equal("Hops", req.m_resItem.name);
-        Assert.Equal(1, req.m_amount);
-
-        Host.Place("sapling_sapstation_hops", Vector3.zero);
+        Assert.Null(player.PlacePiece(sapling.GetComponent<Piece>(), Vector3.zero, Quaternion.identity));
+        ModHost.Give(player, "Hops", 2);
+        Assert.NotNull(player.PlacePiece(sapling.GetComponent<Piece>(), Vector3.zero, Quaternion.identity));
+        Assert.Equal(1, ModHost.Count(player, "Hops"));
         Host.Step(1490f);
         Assert.Empty(Object.FindObjectsByType<Pickable>(FindObjectsSortMode.None));
         Host.Step(520f);
         Pickable hops = Object.FindObjectsByType<Pickable>(FindObjectsSortMode.None).Single();
         Assert.Equal("Pickable_Hops(Clone)", hops.name);
         Assert.True(hops.Interact(player, false, false));
-        Assert.Equal(3, ModHost.Count(player, "Hops"));
+        Assert.Equal(4, ModHost.Count(player, "Hops"));
         Host.Step(4f);
         Assert.True(hops == null);
     }
@@ -74,7 +73,7 @@ public class HopsTests
     [Fact]
     public void SeedBedGetsOneHopsConversion()
     {
-        Player player = ModHost.Start("Hops/SeedBedSeedAmount = 2", "Hops/SeedBedProduced = 4");
+        Player player = ModHost.Start("Hops/SeedBedSeedAmount = 2", "Hops/SeedBedProduced = 4", "Debug/LogProduction = true");
         Germination bed = new GameObject("bed").AddComponent<Germination>();
         bed.SetConversion("Hops");
         bed.SetConversion("Carrot");
@@ -88,6 +87,8 @@ public class HopsTests
         Assert.Equal(3, ModHost.Count(player, "Hops"));
         bed.DelayedTap();
         Assert.Equal(4, ModHost.Dropped("Hops").Sum(d => d.m_itemData.m_stack));
+        Assert.True(ModHost.Logged("SeedBed AddItem: предмет=Hops, прийнято=True, потрібно=5, стек 5 -> 3"));
+        Assert.True(ModHost.Logged("SeedBed збір: предмет=Hops, запис знайдено=True, видати=4"));
     }
 
     [Fact]

@@ -70,6 +70,16 @@ public class Player : Humanoid
         return 0f;
     }
 
+    /// <summary>Builds the piece: its requirements come out of the inventory, then a copy is placed in the world.</summary>
+    public GameObject PlacePiece(Piece piece, Vector3 position, Quaternion rotation)
+    {
+        foreach (Piece.Requirement r in piece.m_resources)
+            if (m_inventory.CountItems(r.m_resItem.m_itemData.m_shared.m_name) < r.m_amount) return null;
+        foreach (Piece.Requirement r in piece.m_resources)
+            m_inventory.RemoveItem(r.m_resItem.m_itemData.m_shared.m_name, r.m_amount);
+        return UnityEngine.Object.Instantiate(piece.gameObject, position, rotation);
+    }
+
     public static void GetPlayersInRange(Vector3 point, float range, List<Player> players)
     {
         // Only the players in the current world (a fresh host start forgets the earlier ones).
