@@ -30,6 +30,7 @@ public class FoodTests
         var s = r.m_item.m_itemData.m_shared;
         Assert.Equal(new[] { health, stamina, eitr, regen, seconds },
             new[] { s.m_food, s.m_foodStamina, s.m_foodEitr, s.m_foodRegen, s.m_foodBurnTime });
+        Assert.Equal(128, s.m_icons.Single().texture.width);
         Assert.Equal(english, Localization.instance.Localize(s.m_name));
         Localization.instance.SetLanguage("Ukrainian");
         Assert.Equal(ukrainian, Localization.instance.Localize(s.m_name));

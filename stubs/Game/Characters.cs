@@ -153,13 +153,6 @@ public class SEMan
         return null;
     }
 
-    public bool HaveStatusEffect(int nameHash) { return GetStatusEffect(nameHash) != null; }
-
-    public void RemoveStatusEffect(int nameHash, bool quiet = false)
-    {
-        m_statusEffects.RemoveAll(se => se.NameHash() == nameHash);
-    }
-
     /// <summary>Runs the effects' time and drops those whose m_ttl has passed.</summary>
     public void Update(float dt)
     {

@@ -150,7 +150,6 @@ public class Localization
     private string selected = "English";
 
     public void SetLanguage(string language) { selected = language; }
-    public string GetSelectedLanguage() { return selected; }
 
     public void AddWord(string language, string key, string text)
     {

@@ -279,7 +279,6 @@ namespace UnityEngine
         public float GetFloat(string name) { object v; return values.TryGetValue(name, out v) ? (float)v : 0f; }
         public void EnableKeyword(string keyword) { keywords.Add(keyword); }
         public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
         public string[] GetTexturePropertyNames() { return shader != null ? shader.textures.ToArray() : new string[0]; }
     }
 
@@ -312,7 +311,6 @@ namespace UnityEngine
 
         private static byte Byte(float f) { return (byte)Mathf.RoundToInt(Mathf.Clamp01(f) * 255f); }
         public void SetPixels32(Color32[] colors) { pixels = (Color32[])colors.Clone(); }
-        public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
     }

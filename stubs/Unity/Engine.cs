@@ -59,11 +59,6 @@ namespace UnityEngine
             invokes.Add(new Timed { target = target, method = method, time = Time.time + delay, rate = rate });
         }
 
-        internal static void CancelInvokes(MonoBehaviour target)
-        {
-            invokes.RemoveAll(i => i.target == (object)target);
-        }
-
         internal static void ScheduleDestroy(Object obj, float delay)
         {
             doomed.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));

@@ -353,19 +353,9 @@ namespace UnityEngine
     {
         [NonSerialized] internal bool awoken, started;
 
-        public void Invoke(string methodName, float time)
-        {
-            Engine.AddInvoke(this, methodName, time, 0f);
-        }
-
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             Engine.AddInvoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            Engine.CancelInvokes(this);
         }
     }
 
@@ -389,8 +379,6 @@ namespace UnityEngine
 
         public Transform parent { get { return parent_; } set { SetParent(value, true); } }
         public Transform root { get { return parent_ == null ? this : parent_.root; } }
-        public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
 
         public void SetParent(Transform p) { SetParent(p, true); }
 
