@@ -155,9 +155,11 @@ public class StationTests
     }
 
     [Fact]
-    public void ProductionIsCappedAtTheLevelsCapacity()
+    public void ProductionIsCappedAndTheUpgradeCostSkipsMalformedEntries()
     {
-        SapStation station = Place(out Player player, Fast, "Production/MaxStored = 4", "Upgrades/Level1Yield = 0.7");
+        SapStation station = Place(out Player player, Fast, "Production/MaxStored = 4", "Upgrades/Level1Yield = 0.7",
+            "Upgrades/Level2Cost = Eitr:2, Bogus, Sap:0, Wood: 3");
+        Assert.Contains("Upgrade to level 2: 2 Refined eitr, 3 Wood\n", station.GetHoverText());
         ModHost.Give(player, "Raspberry", 50);
         station.Interact(player, false, true);
         Host.Step(200f);
