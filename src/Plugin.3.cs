@@ -68,18 +68,7 @@ namespace SapStationMod
         // Прив'язує модель до префаба станції замість старих рендерерів і колайдерів
         private void GraftModel(GameObject target, GameObject source, Renderer[] oldRenderers, Collider[] oldColliders)
         {
-            // The icon is copied before anything is destroyed, so the build menu shows the source
-            // piece's picture.
-            Piece tp = target.GetComponent<Piece>();
-            Piece sp = source.GetComponent<Piece>();
-            if (tp != null && sp != null && sp.m_icon != null)
-                tp.m_icon = sp.m_icon;
-            // DestroyImmediate removes the old renderers and colliders at once, so they never
-            // exist alongside the grafted model for the rest of the frame.
-            foreach (Renderer r in oldRenderers)
-                if (r != null) UnityEngine.Object.DestroyImmediate(r);
-            foreach (Collider c in oldColliders)
-                if (c != null) UnityEngine.Object.DestroyImmediate(c);
+            ClearOldLook(target, source, oldRenderers, oldColliders);
 
             // The copy is placed at the station root with no offset or rotation, so the model
             // lines up with the prefab origin.
@@ -119,18 +108,27 @@ namespace SapStationMod
             for (int i = 0; i < names.Length; i++)
                 fruits[i] = PrefabManager.Instance.GetPrefab(names[i].Trim());
 
-            Piece tp = clone.GetComponent<Piece>();
-            Piece sp = model != null ? model.GetComponent<Piece>() : null;
-            if (tp != null && sp != null && sp.m_icon != null)
-                tp.m_icon = sp.m_icon;
-            foreach (Renderer r in renderers)
-                if (r != null) UnityEngine.Object.DestroyImmediate(r);
-            foreach (Collider c in colliders)
-                if (c != null) UnityEngine.Object.DestroyImmediate(c);
-
+            ClearOldLook(clone, model, renderers, colliders);
             StationModel.Build(clone, wood, iron, sap, fruits);
             Logger.LogInfo("Створено власну модель станції");
             return true;
+        }
+
+        // Спільне для обох моделей: іконка з моделі-джерела (якщо є) і прибирання старих рендерерів і колайдерів
+        private void ClearOldLook(GameObject target, GameObject source, Renderer[] oldRenderers, Collider[] oldColliders)
+        {
+            // The icon is copied before anything is destroyed, so the build menu shows the source
+            // piece's picture.
+            Piece tp = target.GetComponent<Piece>();
+            Piece sp = source != null ? source.GetComponent<Piece>() : null;
+            if (tp != null && sp != null && sp.m_icon != null)
+                tp.m_icon = sp.m_icon;
+            // DestroyImmediate removes the old renderers and colliders at once, so they never
+            // exist alongside the new model for the rest of the frame.
+            foreach (Renderer r in oldRenderers)
+                if (r != null) UnityEngine.Object.DestroyImmediate(r);
+            foreach (Collider c in oldColliders)
+                if (c != null) UnityEngine.Object.DestroyImmediate(c);
         }
 
         // "Sap:10,BoneSplinter:10" -> RequirementConfig[]

@@ -25,16 +25,6 @@ public class BeerTests
         return info != null && info.Owners.Contains(Plugin.PluginGUID);
     }
 
-    static Recipe RecipeOf(string item)
-    {
-        return ObjectDB.instance.m_recipes.FirstOrDefault(r => r.m_item.name == item);
-    }
-
-    static string Needs(Recipe r)
-    {
-        return string.Join(", ", r.m_resources.Select(q => q.m_resItem.name + ":" + q.m_amount));
-    }
-
     [Fact]
     public void BasesAreCraftedAtTheBaseStationAndFermentIntoBeers()
     {
@@ -46,10 +36,10 @@ public class BeerTests
         for (int i = 0; i < 4; i++)
         {
             var kind = recipes[i].Split(':')[0];
-            var r = RecipeOf("SapStationBeerBase" + kind);
+            var r = ModHost.RecipeOf("SapStationBeerBase" + kind);
             Assert.Equal("piece_MeadCauldron", r.m_craftingStation.name);
             Assert.Equal(1, r.m_minStationLevel);
-            Assert.Equal(recipes[i].Substring(kind.Length + 1), Needs(r));
+            Assert.Equal(recipes[i].Substring(kind.Length + 1), ModHost.Needs(r));
             Assert.NotNull(ObjectDB.instance.GetItemPrefab("SapStationBeer" + kind));
             Assert.Equal("SapStationBeerBase" + kind, conv[i].m_from.name);
             Assert.Equal("SapStationBeer" + kind, conv[i].m_to.name);
@@ -119,14 +109,14 @@ public class BeerTests
     {
         ModHost.Start("Beer/BaseStation = piece_nowhere");
         Assert.True(ModHost.Logged("станцію 'piece_nowhere' не знайдено"));
-        Assert.Equal("piece_cauldron", RecipeOf("SapStationBeerBaseVintage").m_craftingStation.name);
+        Assert.Equal("piece_cauldron", ModHost.RecipeOf("SapStationBeerBaseVintage").m_craftingStation.name);
     }
 
     [Fact]
     public void BadRecipeEntriesAreSkippedWithAWarning()
     {
         ModHost.Start("Beer/PaleRecipe = Hops:1, Barley, Coal:0, Stone:x, Sap:2:3, Stone:2");
-        Assert.Equal("Hops:1, Stone:2", Needs(RecipeOf("SapStationBeerBasePale")));
+        Assert.Equal("Hops:1, Stone:2", ModHost.Needs(ModHost.RecipeOf("SapStationBeerBasePale")));
         Assert.True(ModHost.Logged("невірний запис рецепта ' Barley'"));
         Assert.True(ModHost.Logged("невірний запис рецепта ' Sap:2:3'"));
     }
@@ -137,7 +127,7 @@ public class BeerTests
         ModHost.Start("Beer/Enabled = false");
         Assert.Null(ObjectDB.instance.GetItemPrefab("SapStationBeerPale"));
         Assert.Null(ObjectDB.instance.GetItemPrefab("SapStationBeerBasePale"));
-        Assert.Null(RecipeOf("SapStationBeerBasePale"));
+        Assert.Null(ModHost.RecipeOf("SapStationBeerBasePale"));
         Assert.Empty(ZNetScene.instance.GetPrefab("fermenter").GetComponent<Fermenter>().m_conversion);
         Assert.False(Patched(typeof(Player), "GetBodyArmor"));
     }

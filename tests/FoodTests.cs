@@ -6,16 +6,6 @@ using Xunit;
 
 public class FoodTests
 {
-    static Recipe RecipeOf(string item)
-    {
-        return ObjectDB.instance.m_recipes.SingleOrDefault(r => r.m_item.name == item);
-    }
-
-    static string Resources(Recipe r)
-    {
-        return string.Join(", ", r.m_resources.Select(q => q.m_resItem.name + ":" + q.m_amount));
-    }
-
     [Theory]
     [InlineData("SapStationStew", 5, "Sap:4, Vineberry:3, Fiddleheadfern:2", 70f, 25f, 45f, 5f, 1800f, "Vineberry Sap Stew", "Рагу з лозових ягід у соку")]
     [InlineData("SapStationPorridge", 6, "Sap:4, Lingonberry:3, Poteitr:2", 85f, 30f, 55f, 6f, 2100f, "Lingonberry Sap Porridge", "Каша з брусниці та соку")]
@@ -23,10 +13,10 @@ public class FoodTests
         float eitr, float regen, float seconds, string english, string ukrainian)
     {
         ModHost.Start();
-        Recipe r = RecipeOf(item);
+        Recipe r = ModHost.RecipeOf(item);
         Assert.Equal("piece_cauldron", r.m_craftingStation.name);
         Assert.Equal(level, r.m_minStationLevel);
-        Assert.Equal(recipe, Resources(r));
+        Assert.Equal(recipe, ModHost.Needs(r));
         var s = r.m_item.m_itemData.m_shared;
         Assert.Equal(new[] { health, stamina, eitr, regen, seconds },
             new[] { s.m_food, s.m_foodStamina, s.m_foodEitr, s.m_foodRegen, s.m_foodBurnTime });
@@ -40,7 +30,7 @@ public class FoodTests
     public void RecipeFromConfigSkipsMalformedEntry()
     {
         ModHost.Start("Food/AshlandsStewRecipe = Sap:2, Vineberry, Coal:1");
-        Assert.Equal("Sap:2, Coal:1", Resources(RecipeOf("SapStationStew")));
+        Assert.Equal("Sap:2, Coal:1", ModHost.Needs(ModHost.RecipeOf("SapStationStew")));
         Assert.True(ModHost.Logged("Невірний запис рецепта: ' Vineberry'"));
     }
 

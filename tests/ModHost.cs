@@ -53,6 +53,17 @@ public static class ModHost
         return UnityEngine.Object.FindObjectsByType<ItemDrop>(FindObjectsSortMode.None).Where(d => d.name == item + "(Clone)").ToList();
     }
 
+    public static Recipe RecipeOf(string item)
+    {
+        return ObjectDB.instance.m_recipes.SingleOrDefault(r => r.m_item.name == item);
+    }
+
+    /// <summary>A recipe's resources as "Item:amount, ...".</summary>
+    public static string Needs(Recipe r)
+    {
+        return string.Join(", ", r.m_resources.Select(q => q.m_resItem.name + ":" + q.m_amount));
+    }
+
     public static bool Logged(string text)
     {
         return ManualLogSource.Lines.Any(l => l.Contains(text));

@@ -33,9 +33,8 @@ public static class Vanilla
 
         foreach (string[] i in Items)
         {
-            GameObject item = Item(i[0], "$item_" + i[0].ToLowerInvariant(), int.Parse(i[2]), wood);
+            Item(i[0], "$item_" + i[0].ToLowerInvariant(), int.Parse(i[2]), wood);
             Localization.instance.AddWord("English", "item_" + i[0].ToLowerInvariant(), i[1]);
-            if (i[0].EndsWith("berry") || i[0].EndsWith("berries") || i[0] == "Raspberry") Food(item, 10f, 20f, 0f);
         }
         Food(Item("YggdrasilPorridge", "$item_yggdrasilporridge", 10, wood), 27f, 13f, 80f);
         Item("MeadBaseStaminaMinor", "$item_meadbasestaminaminor", 10, wood);
