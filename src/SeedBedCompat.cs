@@ -179,7 +179,7 @@ namespace SapStationMod
                     .Invoke(__instance, new object[] { item });
                 int give = -1;
                 if (conv != null)
-                    give = (int)AccessTools.Property(conv.GetType(), "m_producedItems").GetValue(conv, null);
+                    give = (int)Get(conv, "m_producedItems");
                 Jotunn.Logger.LogInfo(string.Format(
                     "SeedBed збір: предмет={0}, запис знайдено={1}, видати={2}",
                     item, conv != null, give));
@@ -189,14 +189,19 @@ namespace SapStationMod
 
         private static object Get(object o, string name)
         {
-            // Record members are read and written as properties; GetProperty returns null for a
-            // missing name, so this throws, and Prefix catches it.
-            return convType.GetProperty(name).GetValue(o, null);
+            // Record members are read and written as fields, else as properties; GetProperty
+            // returns null for a missing name, so this throws, and Prefix catches it.
+            System.Reflection.FieldInfo field = AccessTools.Field(convType, name);
+            return field != null ? field.GetValue(o) : convType.GetProperty(name).GetValue(o, null);
         }
 
         private static void Set(object o, string name, object value)
         {
-            convType.GetProperty(name).SetValue(o, value, null);
+            System.Reflection.FieldInfo field = AccessTools.Field(convType, name);
+            if (field != null)
+                field.SetValue(o, value);
+            else
+                convType.GetProperty(name).SetValue(o, value, null);
         }
     }
 }

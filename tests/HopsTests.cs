@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using HarmonyLib;
 using SeedBed.Functions;
 using UnityEngine;
@@ -89,6 +91,22 @@ public class HopsTests
         Assert.Equal(4, ModHost.Dropped("Hops").Sum(d => d.m_itemData.m_stack));
         Assert.True(ModHost.Logged("SeedBed AddItem: предмет=Hops, прийнято=True, потрібно=5, стек 5 -> 3"));
         Assert.True(ModHost.Logged("SeedBed збір: предмет=Hops, запис знайдено=True, видати=4"));
+    }
+
+    // A SeedBed build whose conversion record keeps its members as fields.
+    public class FieldConversion { public string m_from, m_to; public int m_seedAmount, m_producedItems; }
+    public static List<FieldConversion> FieldConversions = new List<FieldConversion>();
+
+    [Fact]
+    public void SeedBedRecordWithFieldsGetsHops()
+    {
+        ModHost.Start("Hops/SeedBedSeedAmount = 2", "Hops/SeedBedProduced = 4");
+        System.Type compat = typeof(SapStationMod.Plugin).Assembly.GetType("SapStationMod.SeedBedCompat");
+        compat.GetField("listField", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, typeof(HopsTests).GetField(nameof(FieldConversions)));
+        compat.GetField("convType", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, typeof(FieldConversion));
+        new GameObject("bed").AddComponent<Germination>().SetConversion("Hops");
+        FieldConversion conv = Assert.Single(FieldConversions);
+        Assert.Equal(("Hops", "Hops", 2, 4), (conv.m_from, conv.m_to, conv.m_seedAmount, conv.m_producedItems));
     }
 
     [Fact]
