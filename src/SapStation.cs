@@ -53,8 +53,8 @@ namespace SapStationMod
         }
         private static int GetLevel(ZDO zdo)
         {
-            // A missing level reads as 1. Stored values are clamped to 1..3.
-            return Mathf.Clamp(zdo.GetInt(LevelKey, 1), 1, 3);
+            // A missing level reads as 1. Stored values are clamped to 1..MaxLevel.
+            return Mathf.Clamp(zdo.GetInt(LevelKey, 1), 1, Plugin.MaxLevel);
         }
 
         // Переклад Valheim з розставленими підставляннями ({0} → значення)
@@ -107,10 +107,10 @@ namespace SapStationMod
             // If less than one full cycle has passed, LastKey is left alone so the partial time
             // adds up over the next ticks.
             if (cycles <= 0) return;
-            double perCycule = Math.Max(1, Plugin.SapAmount.Value) * Plugin.YieldForLevel(level);
+            double perCycle = Math.Max(1, Plugin.SapAmount.Value) * Plugin.YieldForLevel(level);
             double frac = zdo.GetFloat(FracKey, 0f);
             // Циклів до заповнення з урахуванням дробового залишку
-            int toFill = Math.Max(1, (int)Math.Ceiling((max - stored - frac) / perCycule));
+            int toFill = Math.Max(1, (int)Math.Ceiling((max - stored - frac) / perCycle));
             cycles = Math.Min(cycles, toFill);
             // Berries also cap the cycles: 7 berries at 3 per cycle allow 2.
             if (NeedBerries) cycles = Math.Min(cycles, berries / BerriesPerCycle);
@@ -118,7 +118,7 @@ namespace SapStationMod
 
             // Example: frac 0.5 plus 2 cycles of 1.5 gives 3.5, so 3 sap is produced and 0.5 is
             // kept for later.
-            double total = frac + cycles * perCycule;
+            double total = frac + cycles * perCycle;
             // The small epsilon makes a total such as 2.9999999 count as 3.
             int produced = (int)Math.Floor(total + 1e-6); // запас на похибку округлення
             frac = Math.Max(0d, total - produced);
@@ -152,7 +152,7 @@ namespace SapStationMod
             int max = MaxSap(level);
             int stored = zdo.GetInt(StoredKey, 0);
             int berries = zdo.GetInt(BerriesKey, 0);
-            float fill = (float)stored / (float)max;
+            float fill = (float)stored / max;
             // With berries off, the berry display follows the sap fill.
             float berryFill = NeedBerries ? (float)berries / MaxBerries : fill;
             // This uses the same test Tick uses to skip, so the press animates only while sap is
@@ -181,9 +181,9 @@ namespace SapStationMod
             int berries = zdo.GetInt(BerriesKey, 0);
             // Invariant culture keeps the decimal point as ".": 1.5 shows as "1.5" and 2 as "2".
             string mult = Plugin.YieldForLevel(level).ToString("0.##", CultureInfo.InvariantCulture);
-            // The tokens stay raw and the whole text is localized once at the end. 3 is the top
-            // level that GetLevel clamps to.
-            string text = string.Format("$sapstation_name\n$sapstation_level: {0}/{1} (x{2})", level, 3, mult);
+            // The tokens stay raw and the whole text is localized once at the end. MaxLevel is the
+            // top level that GetLevel clamps to.
+            string text = string.Format("$sapstation_name\n$sapstation_level: {0}/{1} (x{2})", level, Plugin.MaxLevel, mult);
             text += string.Format("\n$sapstation_stored: {0} / {1}", stored, max);
             if (NeedBerries)
             {
@@ -195,7 +195,7 @@ namespace SapStationMod
                 text += "\n[<color=yellow><b>$KEY_Use</b></color>] $sapstation_collect";
             if (NeedBerries)
                 text += "\n[<color=yellow><b>$KEY_AltPlace + $KEY_Use</b></color>] $sapstation_addberries";
-            if (level < 3)
+            if (level < Plugin.MaxLevel)
             {
                 List<KeyValuePair<string, int>> cost = ParseCost(Plugin.UpgradeCost(level + 1));
                 text += string.Format("\n<color=#bbbbbb>$sapstation_upgrade {0}: {1}\n$sapstation_upgradeuse</color>",
@@ -257,7 +257,7 @@ namespace SapStationMod
                 nview.ClaimOwnership();
                 ZDO zdo = nview.GetZDO();
                 int level = GetLevel(zdo);
-                if (level >= 3)
+                if (level >= Plugin.MaxLevel)
                 {
                     user.Message(MessageHud.MessageType.Center, Msg("$sapstation_maxlevel"));
                     return true;
@@ -517,7 +517,7 @@ namespace SapStationMod
             if (Plugin.SoundEnabled != null && Plugin.SoundEnabled.Value)
             {
                 // Звук булькотіння біля бочки
-                bubbleSrc = CreateSource("BubbleAudio", new Vector3(0f, 1f, Travel), StationFx.GetBubble());
+                bubbleSrc = CreateSource("BubbleAudio", new Vector3(0f, 1f, 0.1f), StationFx.GetBubble());
             }
         }
 
@@ -630,7 +630,7 @@ namespace SapStationMod
             if (lantern != null)
             {
                 // Мерехтіння світла: два несинхронні синуси
-                float flicker = 1f + Travel * Mathf.Sin(Time.time * 7f + offset) + 0.06f * Mathf.Sin(Time.time * 13.7f + offset * 2f);
+                float flicker = 1f + 0.1f * Mathf.Sin(Time.time * 7f + offset) + 0.06f * Mathf.Sin(Time.time * 13.7f + offset * 2f);
                 lantern.intensity = lanternBase * flicker;
             }
 
