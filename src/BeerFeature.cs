@@ -15,7 +15,7 @@ namespace SapStationMod
     /// Пиво: основа готується на станції, бродіння в бочці дає пиво.
     /// Кожне пиво дає тимчасовий ефект, стаут додатково дає броню.
     /// </summary>
-    internal static partial class BeerFeature
+    internal static class BeerFeature
     {
         private const string EffectCategory = "SapStationBeer";
 
@@ -205,9 +205,9 @@ namespace SapStationMod
                 foreach (var def in Defs)
                 {
                     var beer = CreateBeer(def, beerName, mats);
-                    var bb = CreateBase(def, baseName, mats, station);
-                    if (beer != null && bb != null)
-                        pairs.Add(new KeyValuePair<ItemDrop, ItemDrop>(bb, beer));
+                    var beerBase = CreateBase(def, baseName, mats, station);
+                    if (beer != null && beerBase != null)
+                        pairs.Add(new KeyValuePair<ItemDrop, ItemDrop>(beerBase, beer));
                 }
 
                 AddFermenterConversions(pairs);

@@ -42,11 +42,11 @@ namespace SapStationMod
             if (Enabled == null || !Enabled.Value) return;
 
             // Сп'яніння й компанія тривають стільки ж, скільки ефект пива.
-            var beer = Mathf.Max(10f, BeerFeature.Duration.Value);
-            drunk = Make<SE_Drunk>("SE_SapStationDrunk", "se_sapstation_drunk", beer);
+            var beerDuration = Mathf.Max(10f, BeerFeature.Duration.Value);
+            drunk = Make<SE_Drunk>("SE_SapStationDrunk", "se_sapstation_drunk", beerDuration);
             hangover = Make<SE_Hangover>("SE_SapStationHangover", "se_sapstation_hangover", HangoverDuration.Value);
             BeerFeature.Set(hangover, 0.75f, "m_staminaRegenMultiplier");
-            company = Make<SE_Company>("SE_SapStationCompany", "se_sapstation_company", beer);
+            company = Make<SE_Company>("SE_SapStationCompany", "se_sapstation_company", beerDuration);
             wasDrunk = false;
         }
 

@@ -104,8 +104,7 @@ namespace SapStationMod
 
         private static void Ensure()
         {
-            object list = listField.GetValue(null);
-            IList il = list as IList;
+            IList il = listField.GetValue(null) as IList;
             if (il == null)
                 return;
 

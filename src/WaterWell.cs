@@ -39,14 +39,14 @@ namespace SapStationMod
             // While full, the stamp keeps moving, so no backlog builds up to fill the well
             // instantly after it is emptied.
             if (stored >= Max) { z.Set(LastKey, now); return; }                 // повний — лише оновлюємо час
-            // Ticks are 100 ns, so dividing by 1e7 gives seconds. With Seconds = 60 and 150 s
+            // Ticks are 100 ns, so dividing by TicksPerSecond gives seconds. With Seconds = 60 and 150 s
             // elapsed, n = 2.
-            int n = (int)((now - last) / 1e+07 / Seconds);
+            int n = (int)((double)(now - last) / TimeSpan.TicksPerSecond / Seconds);
             if (n <= 0) return;
             z.Set(StoredKey, Math.Min(Max, stored + n));
             // Moves the stamp forward only by the whole units credited, so the leftover 30 s
             // counts toward the next unit.
-            z.Set(LastKey, last + (long)((double)n * Seconds * 1e+07));
+            z.Set(LastKey, last + (long)((double)n * Seconds * TimeSpan.TicksPerSecond));
         }
 
         // --- Hoverable ---
