@@ -15,10 +15,10 @@ namespace SapStationMod
 
         public Material Foam;
         public Material FoamTan;
-        public Material Cork;   // Korken
+        public Material Cork;   // cork
         public Material Clay;
         public Material ClayDark;
-        public Material Wax;    // Wachssiegel
+        public Material Wax;    // wax seal
         public Material Parchment;
 
         public Material Straw;
@@ -31,11 +31,11 @@ namespace SapStationMod
         public Material Amber;
 
         public Material StoutLiquid;
-        // Flaschen
+        // bottles
         public Material Glass;
         public Material GlassAmber;
-        public Material CapGold; // Kronkorken
-        // Etiketten
+        public Material CapGold; // crown cap
+        // labels
         public Material LabelBody;
         public Material LabelNeck;
         public Material TagGold;
